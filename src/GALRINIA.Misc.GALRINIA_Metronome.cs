@@ -176,11 +176,6 @@ public class GALRINIA_Metronome : GALRINIA_BaseBehaviour
         {
 			m_fBLimit += m_fBCounter;
 			m_rMetronomeListeners.SendToAll( GALRINIA_Message.DefaultMessages.Metronome.B );
-
-            if( CMessageActive )
-            {
-                m_rMetronomeListeners.SendToAll( GALRINIA_Message.DefaultMessages.Metronome.C );
-            }
 		}
 		
 		if( CMessageActive && m_fBeatTimer >= m_fCLimit ) 
