@@ -183,10 +183,11 @@ public class GameTests : IDisposable
 		for( int iFrame = 0; iFrame < 200; iFrame++ )
 		{
 			Run( iStep > 0 ? "1 Vertical0=-1" : "1 Vertical0=1" );
-			if( PlayerCell() != vLast )
+			(int x, int y) vNow = PlayerCell();
+			if( vNow != vLast )
 			{
-				Assert.Equal( (vLast.x, vLast.y + iStep), PlayerCell() );
-				vLast = PlayerCell();
+				Assert.Equal( (vLast.x, vLast.y + iStep), vNow );
+				vLast = vNow;
 				listStepFrames.Add( iFrame );
 			}
 		}
@@ -210,15 +211,17 @@ public class GameTests : IDisposable
 		for( int iFrame = 0; iFrame < 2000; iFrame++ )
 		{
 			// The gem is put beside an enemy, where it could be stepped onto.
+			(int x, int y) vGem;
 			do
 			{
 				rBoard.InstantiateNewGem();
+				vGem = GemCell();
 			}
-			while( !new[] { (1, 0), (-1, 0), (0, 1), (0, -1) }.Any( vStep => rBoard.CheckEnemy( GemCell().x + vStep.Item1, GemCell().y + vStep.Item2 ) ) );
+			while( !new[] { (1, 0), (-1, 0), (0, 1), (0, -1) }.Any( vStep => rBoard.CheckEnemy( vGem.x + vStep.Item1, vGem.y + vStep.Item2 ) ) );
 			Run( "1" );
 			List< (int x, int y) > listCells = Cells( rBoard.CheckEnemy );
 			Assert.Equal( rBoard.NumEnemies, listCells.Count );
-			Assert.DoesNotContain( listCells, vCell => rBoard.CheckFall( vCell.x, vCell.y ) || vCell == GemCell() );
+			Assert.DoesNotContain( listCells, vCell => rBoard.CheckFall( vCell.x, vCell.y ) || vCell == vGem );
 		}
 		Assert.NotEqual( listStart, Cells( rBoard.CheckEnemy ) );
 	}

@@ -42,7 +42,7 @@ namespace UnityEngine
 		{
 			foreach( GameObject rObj in s_listLive.ToArray() )
 			{
-				if( rObj.m_bLive && rObj.transform.parent == null && !rObj.m_bKept )
+				if( rObj.transform.parent == null && !rObj.m_bKept )
 				{
 					Destroy( rObj );
 				}
