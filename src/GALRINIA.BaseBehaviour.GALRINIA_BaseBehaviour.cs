@@ -68,9 +68,13 @@ public class GALRINIA_BaseBehaviour : MonoBehaviour
     {
         if( MessageHandlerActive )
         {
+            // A full pool gives null, and the message is dropped.
             GALRINIA_Message rMessage = GALRINIA_Message.Pool.Alloc();
-            rMessage.Setup( iCode, vParams );
-            m_rMessageHandler.EnqueueMessage( rMessage );
+            if( rMessage != null )
+            {
+                rMessage.Setup( iCode, vParams );
+                m_rMessageHandler.EnqueueMessage( rMessage );
+            }
         }
     }
 }

@@ -65,6 +65,17 @@ public class GALRINIA_MessageHandler
     {
         m_queueMessages.Enqueue( rMsg );
     }
+
+    /// <summary>
+    /// Returns every queued message to the pool unhandled, for an inbox that goes away.
+    /// </summary>
+    public void FreeMessages()
+    {
+        while( m_queueMessages.Count > 0 )
+        {
+            GALRINIA_Message.Pool.Free( m_queueMessages.Dequeue() );
+        }
+    }
     
     /// <summary>
     /// Handles at most iHowMany queued messages; anything left waits for the next call.

@@ -46,8 +46,11 @@ public class GALRINIA_MessagingGroup
         int iIdx = -1;
 
         GALRINIA_Message rMessage = GALRINIA_Message.Pool.Alloc( out iIdx );
-        rMessage.Setup( iCode, vParams );
-        SendToAll( rMessage );
+        if( rMessage != null )
+        {
+            rMessage.Setup( iCode, vParams );
+            SendToAll( rMessage );
+        }
     }
     
     public void SendToAllBut( GALRINIA_MessageHandler rButHandler, int iCode, params object[] vParams )
@@ -55,8 +58,11 @@ public class GALRINIA_MessagingGroup
         int iIdx = -1;
 
         GALRINIA_Message rMessage = GALRINIA_Message.Pool.Alloc( out iIdx );
-        rMessage.Setup( iCode, vParams );
-        SendToAllBut( rMessage, rButHandler );
+        if( rMessage != null )
+        {
+            rMessage.Setup( iCode, vParams );
+            SendToAllBut( rMessage, rButHandler );
+        }
     }
 
     /// <summary>
@@ -67,8 +73,11 @@ public class GALRINIA_MessagingGroup
         for( int i = m_listHandlers.Count - 1; i >= 0; i-- )
         {
             GALRINIA_Message rMsgInst = GALRINIA_Message.Pool.Alloc();
-            rMsgInst.Setup( rMessage );
-            m_listHandlers[i].EnqueueMessage( rMsgInst );
+            if( rMsgInst != null )
+            {
+                rMsgInst.Setup( rMessage );
+                m_listHandlers[i].EnqueueMessage( rMsgInst );
+            }
         }
         GALRINIA_Message.Pool.Free( rMessage );
     }
@@ -83,8 +92,11 @@ public class GALRINIA_MessagingGroup
             if( m_listHandlers[i] != rSender )
             {
                 GALRINIA_Message rMsgInst = GALRINIA_Message.Pool.Alloc();
-                rMsgInst.Setup( rMessage );
-                m_listHandlers[i].EnqueueMessage( rMsgInst );
+                if( rMsgInst != null )
+                {
+                    rMsgInst.Setup( rMessage );
+                    m_listHandlers[i].EnqueueMessage( rMsgInst );
+                }
             }
         }
         GALRINIA_Message.Pool.Free( rMessage );

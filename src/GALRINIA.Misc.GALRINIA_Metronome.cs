@@ -113,6 +113,7 @@ public class GALRINIA_Metronome : GALRINIA_BaseBehaviour
 		m_fCLimit       = m_fCCounter;
 		
 		m_fBeatTimer     = 0.0f;
+		m_fLastSyncTime  = 0.0f;
 	}
 
 	public void SendBeatStartMessages()

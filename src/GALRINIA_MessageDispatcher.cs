@@ -53,10 +53,13 @@ public class GALRINIA_MessageDispatcher
     {
         for( int i = m_listGroups.Count - 1; i >= 0; i-- )
         {
-            // Alloc returns null once the 512-entry pool is empty, and Setup would then throw.
+            // Alloc returns null once the 512-entry pool is used up, and that copy is dropped.
             GALRINIA_Message rMsgInst = GALRINIA_Message.Pool.Alloc();
-            rMsgInst.Setup( rMessage );
-            m_listGroups[i].SendToAll( rMsgInst );
+            if( rMsgInst != null )
+            {
+                rMsgInst.Setup( rMessage );
+                m_listGroups[i].SendToAll( rMsgInst );
+            }
         }
         GALRINIA_Message.Pool.Free( rMessage );
     }
@@ -66,8 +69,11 @@ public class GALRINIA_MessageDispatcher
         for( int i = m_listGroups.Count - 1; i >= 0; i-- )
         {
             GALRINIA_Message rMsgInst = GALRINIA_Message.Pool.Alloc();
-            rMsgInst.Setup( rMessage );
-            m_listGroups[i].SendToAllBut( rMsgInst, rSender );
+            if( rMsgInst != null )
+            {
+                rMsgInst.Setup( rMessage );
+                m_listGroups[i].SendToAllBut( rMsgInst, rSender );
+            }
         }
         GALRINIA_Message.Pool.Free( rMessage );
     }
@@ -82,8 +88,11 @@ public class GALRINIA_MessageDispatcher
             if( (rMaskGroup.Mask & uiMask) == uiMask )
             {
                 GALRINIA_Message rMsgInst = GALRINIA_Message.Pool.Alloc();
-                rMsgInst.Setup( rMessage );
-                rMaskGroup.SendToAll( rMsgInst );
+                if( rMsgInst != null )
+                {
+                    rMsgInst.Setup( rMessage );
+                    rMaskGroup.SendToAll( rMsgInst );
+                }
             }
         }
         GALRINIA_Message.Pool.Free( rMessage );
@@ -97,8 +106,11 @@ public class GALRINIA_MessageDispatcher
             if( (rMaskGroup.Mask & uiMask) == uiMask )
             {
                 GALRINIA_Message rMsgInst = GALRINIA_Message.Pool.Alloc();
-                rMsgInst.Setup( rMessage );
-                rMaskGroup.SendToAllBut( rMsgInst, rSender );
+                if( rMsgInst != null )
+                {
+                    rMsgInst.Setup( rMessage );
+                    rMaskGroup.SendToAllBut( rMsgInst, rSender );
+                }
             }
         }
         GALRINIA_Message.Pool.Free( rMessage );
@@ -114,8 +126,11 @@ public class GALRINIA_MessageDispatcher
             if( (rMaskGroup.Mask & uiMask) > 0 )
             {
                 GALRINIA_Message rMsgInst = GALRINIA_Message.Pool.Alloc();
-                rMsgInst.Setup( rMessage );
-                rMaskGroup.SendToAll( rMsgInst );
+                if( rMsgInst != null )
+                {
+                    rMsgInst.Setup( rMessage );
+                    rMaskGroup.SendToAll( rMsgInst );
+                }
             }
         }
         GALRINIA_Message.Pool.Free( rMessage );
@@ -129,8 +144,11 @@ public class GALRINIA_MessageDispatcher
             if( (rMaskGroup.Mask & uiMask) > 0 )
             {
                 GALRINIA_Message rMsgInst = GALRINIA_Message.Pool.Alloc();
-                rMsgInst.Setup( rMessage );
-                rMaskGroup.SendToAllBut( rMsgInst, rSender );
+                if( rMsgInst != null )
+                {
+                    rMsgInst.Setup( rMessage );
+                    rMaskGroup.SendToAllBut( rMsgInst, rSender );
+                }
             }
         }
         GALRINIA_Message.Pool.Free( rMessage );

@@ -213,6 +213,7 @@ public class WAH_BoardVis : GALRINIA_BaseBehaviour
 	private void OnDestroy()
 	{
 		WAH_SceneManager.Instance.Metronome.UnregisterListener(m_rMessageHandler);
+		m_rMessageHandler.FreeMessages();
 	}
 
 

@@ -248,6 +248,7 @@ public class GameTests : IDisposable
 	[Fact]
 	public void SteppingOffTheBoardFallsAndAnyKeyReturnsToTheMenuForACleanNewGame()
 	{
+		int iAllocated = GALRINIA_Message.Pool.NumAllocatedObjects;
 		StartGame( 1 );
 		string sPrinted = "";
 		for( int i = 0; i < 2000 && !sPrinted.Contains( "GameOverText" ); i++ )
@@ -256,8 +257,15 @@ public class GameTests : IDisposable
 		}
 		Assert.Matches( @"Player\(Clone\).*: trigger Fall\n.*GameOverText.*: trigger Enter", sPrinted );
 		Assert.Single( Live< WAH_BoardVis >() );
+		// The key comes on a beat, when the board has a message still waiting; it goes back to the pool.
+		while( GALRINIA_Message.Pool.NumAllocatedObjects == iAllocated )
+		{
+			Run( "1" );
+		}
+		Run( "49" );
 		Assert.Contains( "scene menu loaded", Run( "1 Space" ) );
 		Assert.Empty( Live< WAH_TileVis >() );
+		Assert.Equal( iAllocated, GALRINIA_Message.Pool.NumAllocatedObjects );
 
 		Run( "1 Space" );
 		Run( "51" );

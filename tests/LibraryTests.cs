@@ -53,6 +53,24 @@ public class LibraryTests
 		return rMsg;
 	}
 
+	/// <summary>
+	/// Takes every free message of the pool; Free them all again with FreeAll.
+	/// </summary>
+	private static List< GALRINIA_Message > FillPool()
+	{
+		List< GALRINIA_Message > listTaken = new List< GALRINIA_Message >();
+		for( GALRINIA_Message rMsg = GALRINIA_Message.Pool.Alloc(); rMsg != null; rMsg = GALRINIA_Message.Pool.Alloc() )
+		{
+			listTaken.Add( rMsg );
+		}
+		return listTaken;
+	}
+
+	private static void FreeAll( List< GALRINIA_Message > listTaken )
+	{
+		listTaken.ForEach( GALRINIA_Message.Pool.Free );
+	}
+
 	[Fact]
 	public void PoolHandsOutUpToItsSizeThenNullAndReusesFreedObjects()
 	{
@@ -133,6 +151,13 @@ public class LibraryTests
 		Assert.Empty( m_listLog );
 		Engine.Frame();
 		Assert.Equal( new[] { "beat4" }, m_listLog );
+
+		// With the pool full, the message is dropped.
+		List< GALRINIA_Message > listTaken = FillPool();
+		rBehaviour.EnqueueMessage( 9, "lost", 5 );
+		FreeAll( listTaken );
+		Engine.Frame();
+		Assert.Equal( new[] { "beat4" }, m_listLog );
 	}
 
 	[Fact]
@@ -165,6 +190,16 @@ public class LibraryTests
 			rHandler.HandleMessage( 10 );
 		}
 		Assert.Equal( new[] { "first42", "second42", "second43", "low2", "high3", "both1", "both2", "both3" }, m_listLog );
+		Assert.Equal( iAllocated, GALRINIA_Message.Pool.NumAllocatedObjects );
+
+		// With the pool full, the copies are dropped and the sent message is still freed.
+		GALRINIA_Message rLast = Message( 5, 4 );
+		List< GALRINIA_Message > listTaken = FillPool();
+		rGroup.SendToAll( 5, 44 );
+		rDispatcher.SendToAll( rLast );
+		Assert.Same( rLast, GALRINIA_Message.Pool.Alloc() );
+		listTaken.Add( rLast );
+		FreeAll( listTaken );
 		Assert.Equal( iAllocated, GALRINIA_Message.Pool.NumAllocatedObjects );
 	}
 
@@ -233,6 +268,12 @@ public class LibraryTests
 		AssertBeats( 1, 1, 0, 150 );
 		rSource.Play();
 		AssertBeats( 3, 9, 0, 205 );
+
+		// Stopped, then played again with the audio restarted: the beat starts with the audio.
+		rMetronome.Stop();
+		rSource.Play();
+		rMetronome.Play();
+		AssertBeats( 4, 10, 0, 20 );
 	}
 
 	[Fact]
