@@ -257,7 +257,8 @@ public class GameTests : IDisposable
 		}
 		Assert.Matches( @"Player\(Clone\).*: trigger Fall\n.*GameOverText.*: trigger Enter", sPrinted );
 		Assert.Single( Live< WAH_BoardVis >() );
-		// The key comes on a beat, when the board has a message still waiting; it goes back to the pool.
+		// The key comes on a beat (every 50 frames at 60 BPM), when the board has a message still
+		// waiting; it goes back to the pool.
 		while( GALRINIA_Message.Pool.NumAllocatedObjects == iAllocated )
 		{
 			Run( "1" );

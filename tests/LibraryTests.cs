@@ -54,7 +54,7 @@ public class LibraryTests
 	}
 
 	/// <summary>
-	/// Takes every free message of the pool; Free them all again with FreeAll.
+	/// Takes every free message of the pool.
 	/// </summary>
 	private static List< GALRINIA_Message > FillPool()
 	{
@@ -64,11 +64,6 @@ public class LibraryTests
 			listTaken.Add( rMsg );
 		}
 		return listTaken;
-	}
-
-	private static void FreeAll( List< GALRINIA_Message > listTaken )
-	{
-		listTaken.ForEach( GALRINIA_Message.Pool.Free );
 	}
 
 	[Fact]
@@ -155,7 +150,7 @@ public class LibraryTests
 		// With the pool full, the message is dropped.
 		List< GALRINIA_Message > listTaken = FillPool();
 		rBehaviour.EnqueueMessage( 9, "lost", 5 );
-		FreeAll( listTaken );
+		listTaken.ForEach( GALRINIA_Message.Pool.Free );
 		Engine.Frame();
 		Assert.Equal( new[] { "beat4" }, m_listLog );
 	}
@@ -199,7 +194,7 @@ public class LibraryTests
 		rDispatcher.SendToAll( rLast );
 		Assert.Same( rLast, GALRINIA_Message.Pool.Alloc() );
 		listTaken.Add( rLast );
-		FreeAll( listTaken );
+		listTaken.ForEach( GALRINIA_Message.Pool.Free );
 		Assert.Equal( iAllocated, GALRINIA_Message.Pool.NumAllocatedObjects );
 	}
 
