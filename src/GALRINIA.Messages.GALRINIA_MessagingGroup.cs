@@ -43,9 +43,7 @@ public class GALRINIA_MessagingGroup
     /// </summary>
     public void SendToAll( int iCode, params object[] vParams )
     {
-        int iIdx = -1;
-
-        GALRINIA_Message rMessage = GALRINIA_Message.Pool.Alloc( out iIdx );
+        GALRINIA_Message rMessage = GALRINIA_Message.Pool.Alloc();
         if( rMessage != null )
         {
             rMessage.Setup( iCode, vParams );
@@ -55,9 +53,7 @@ public class GALRINIA_MessagingGroup
     
     public void SendToAllBut( GALRINIA_MessageHandler rButHandler, int iCode, params object[] vParams )
     {
-        int iIdx = -1;
-
-        GALRINIA_Message rMessage = GALRINIA_Message.Pool.Alloc( out iIdx );
+        GALRINIA_Message rMessage = GALRINIA_Message.Pool.Alloc();
         if( rMessage != null )
         {
             rMessage.Setup( iCode, vParams );
