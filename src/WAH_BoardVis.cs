@@ -197,7 +197,7 @@ public class WAH_BoardVis : GALRINIA_BaseBehaviour
 
 				// Replays the "Changed" animation only when a player's direction changes to
 				// something other than the no-input sprite.
-				if (DirDisplays[iPlayer].sprite != rSprite && rSprite != DirDisplaySprites[0] )
+				if (DirDisplays[iPlayer].sprite != rSprite && rSprite != DirDisplaySprites[WAH_InputCollector.NoInput] )
 				{
 					DirDisplays[iPlayer].GetComponent<Animator>().SetTrigger("Changed"); 
 				}
@@ -258,29 +258,28 @@ public class WAH_BoardVis : GALRINIA_BaseBehaviour
 		{
 			Vector3 vDest = Player.CurrentPos;
 
-			// The cases follow the InputCollector codes 1 to 4. On screen the move is half a tile,
-			// against the grid axis: Y-1 moves +z and X+1 moves -x.
+			// On screen the move is half a tile, against the grid axis: Y-1 moves +z and X+1 moves -x.
 			switch( WAH_InputCollector.Instance.CurrentTotalInput )
 			{
-			case 1:
+			case WAH_InputCollector.UpInput:
 				m_iPlayerPosY--;
 				vDest.z += TileSize.y / 2.0f;
 				Player.StartMovement(vDest);
 				break;
 
-			case 2:
+			case WAH_InputCollector.RightInput:
 				m_iPlayerPosX++;
 				vDest.x -= TileSize.x / 2.0f;
 				Player.StartMovement(vDest);
 				break;
 
-			case 3:
+			case WAH_InputCollector.DownInput:
 				m_iPlayerPosY++;
 				vDest.z -= TileSize.y / 2.0f;
 				Player.StartMovement(vDest);
 				break;
 
-			case 4:
+			case WAH_InputCollector.LeftInput:
 				m_iPlayerPosX--;
 				vDest.x += TileSize.x / 2.0f;
 				Player.StartMovement(vDest);

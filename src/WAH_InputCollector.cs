@@ -7,11 +7,11 @@ public class WAH_InputCollector : GALRINIA_BaseBehaviour
 {
 	private static WAH_InputCollector m_rInstance;
 
-	public static int NoInput = 0;
-	public static int UpInput = 1;
-	public static int RightInput = 2;
-	public static int DownInput = 3;
-	public static int LeftInput = 4;
+	public const int NoInput = 0;
+	public const int UpInput = 1;
+	public const int RightInput = 2;
+	public const int DownInput = 3;
+	public const int LeftInput = 4;
 
 	public float DirectionTreshold = 0.6f;
 
